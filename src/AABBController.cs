@@ -55,6 +55,10 @@ public class AABBController : MonoBehaviour
 			if (this.gameObject.tag == "Player" && !world.Cache.Started)
             return;
 
+		// The player is dropped onto the ground once, when the cache has started.
+		if (this.gameObject.tag == "Player" && !spawned)
+			CheckSpawn();
+
 
 		// Pitch is clamped to [-90, 90] and yaw is wrapped into [-180, 180), for example 190
 		// becomes -170.

@@ -52,7 +52,7 @@ public class HealthController : MonoBehaviour
 	/// Health is floored at 0 and death is recorded, but Die is not called here, so no ad roll
 	/// happens on this path.
 	/// </summary>
-	public void TakeHealth (float amount)
+	public void TakeDamage (float amount)
 	{
 		health -= amount;
 		

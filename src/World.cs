@@ -374,11 +374,11 @@ public class World : MonoBehaviour
             (cellBoundary.y - ray.origin.y) / ray.direction.y,
             (cellBoundary.z - ray.origin.z) / ray.direction.z);
 
-        // A zero direction component gives 0/0 or similar; infinity keeps that axis from ever
+        // A zero direction component gives 0/0 or -Infinity; infinity keeps that axis from ever
         // being stepped.
-        if (float.IsNaN(tMax.x)) tMax.x = Mathf.Infinity;
-        if (float.IsNaN(tMax.y)) tMax.y = Mathf.Infinity;
-        if (float.IsNaN(tMax.z)) tMax.z = Mathf.Infinity;
+        if (stepX == 0) tMax.x = Mathf.Infinity;
+        if (stepY == 0) tMax.y = Mathf.Infinity;
+        if (stepZ == 0) tMax.z = Mathf.Infinity;
 
         var tDelta = new Vector3(stepX / ray.direction.x,
             stepY / ray.direction.y,

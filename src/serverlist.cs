@@ -35,6 +35,7 @@ public class ServerList : MonoBehaviour
 	void Start()
 	{
 		_masterServerSocket = new Socket( AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp );
+		MASTERSERVER_IP = PlayerPrefs.GetString( "MasterServerIP", MASTERSERVER_IP );
 		PlayerPrefs.SetInt( "Singleplayer", 0 );
 		connectThread = new Thread( ConnectAttempt );
 		connectThread.Start();

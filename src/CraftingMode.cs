@@ -1,0 +1,5 @@
+public enum CraftingMode
+{
+    Craft,
+    Furnace
+}
