@@ -44,10 +44,23 @@ public abstract class SceneTest : IDisposable
     protected static Transform Player { get { return GameObject.Find("Player").transform; } }
 
     // Mobs away, so that nothing shoots the player.
+    protected static GameObject[] Mobs;
+
     protected static void NoMobs()
     {
-        GameObject.Find("Mob 1").SetActive(false);
-        GameObject.Find("Mob 2").SetActive(false);
+        Mobs = new[] { GameObject.Find("Mob 1"), GameObject.Find("Mob 2") };
+        foreach (GameObject mob in Mobs) mob.SetActive(false);
+    }
+
+    // A mob back, after its first respawn, standing still in front of the player.
+    protected static Mob MobInFront(float distance = 3)
+    {
+        Run("frames 50");
+        Mob mob = Mobs[0].GetComponent<Mob>();
+        mob.AggroRadius = mob.AttackDistance = 0;
+        mob.transform.position = Player.position + new Vector3(0, 0, distance);
+        Mobs[0].SetActive(true);
+        return mob;
     }
 
     // Once the player stands: a flat stone floor under its feet, empty above, around it.
@@ -60,6 +73,19 @@ public abstract class SceneTest : IDisposable
                     World.Cache.SetBlock(new Vector3(x, y, z), (byte)(y == ground ? BlockType.Stone : BlockType.None), false);
         return ground;
     }
+
+    // The Game scene with the player standing on a flat floor, no mobs, and this inventory file.
+    protected int StartPlayer(string inventory = "")
+    {
+        Directory.CreateDirectory(Data);
+        File.WriteAllText(Path.Combine(Data, "_inventory.txt"), inventory);
+        Start("Game", "frames 2");
+        NoMobs();
+        return Flat();
+    }
+
+    protected static Inventory Inventory { get { return Get<Inventory>("Player"); } }
+    protected static WeaponsManager Weapons { get { return Get<WeaponsManager>("Player"); } }
 
     public void Dispose()
     {
