@@ -138,4 +138,18 @@ public class PlayerTests : SceneTest
         Run("touch Scope down", "frames 1", "touch Scope up", "key R down", "frames 1");
         Assert.Equal(60, Camera.main.fieldOfView);
     }
+
+    [Fact]
+    public void TouchButtonsBuildAndShoot()
+    {
+        int g = StartPlayer("Stone 2");
+        Inventory.SetCurrentBlock(BlockType.Stone);
+        Run("set Player PlayerController.useTouch true", "set Player AABBController.YRot -60", "frames 1");
+        Run("touch Build down", "frames 1", "touch Build up", "frames 1");
+        Assert.Equal((int)BlockType.Stone, World.GetBlock(new Vector3(0, g + 1, 1)));
+        Run("touch Shoot down", "frames 80", "touch Shoot up", "frames 2");
+        Assert.Equal(0, World.GetBlock(new Vector3(0, g + 1, 1)));
+        Assert.Equal(2, Inventory.GetNumBlocksOfType(BlockType.Stone));
+        Assert.False(Get<PlayerController>("Player").DIGGING);
+    }
 }
