@@ -64,7 +64,7 @@ public abstract class SceneTest : IDisposable
     }
 
     // Once the player stands: a flat stone floor under its feet, empty above, around it.
-    protected static int Flat(int size = 6)
+    protected static int Flat(int size = 24)
     {
         int ground = (int)Mathf.Floor(Player.position.y) - 1;
         for (int x = -size; x <= size; x++)
