@@ -9,6 +9,9 @@ using Xunit;
 
 public abstract class SceneTest : IDisposable
 {
+    // Socket callbacks must not wait behind the blocked test threads.
+    static SceneTest() { System.Threading.ThreadPool.SetMinThreads(16, 16); }
+
     protected string Data = Path.Combine(Path.GetTempPath(), "scene-test-" + Guid.NewGuid().ToString("N"));
 
     // Quality 1 is the low view distance: fewer chunks to make.
@@ -87,7 +90,7 @@ public abstract class SceneTest : IDisposable
     protected static Inventory Inventory { get { return Get<Inventory>("Player"); } }
     protected static WeaponsManager Weapons { get { return Get<WeaponsManager>("Player"); } }
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         Host.Quit();
         Engine.Reset();

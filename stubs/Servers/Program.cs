@@ -43,6 +43,7 @@ public static class Servers
             while (true)
             {
                 Socket client = listener.AcceptSocket();
+                client.NoDelay = true;
                 new Thread(() => { try { serve(client); } catch (Exception) { } }) { IsBackground = true }.Start();
             }
         }) { IsBackground = true }.Start();
