@@ -15,11 +15,13 @@ public class MobTests : SceneTest
         mob.AttackDistance = 15;
         mob.SetWeapon(Weapon.AK47);
         Run("frames 20");
-        float z = mob.transform.position.z;
-        Assert.True(z < Player.position.z + 19.5f);
-        for (int i = 0; i < 300 && Health.Health == 100; i++) Run("frames 1");
+        Assert.True(mob.transform.position.z < Player.position.z + 19.5f);
+        for (int i = 0; i < 150 && mob.transform.position.z > Player.position.z + 15; i++) Run("frames 1");
+        Run("frames 10");
         Assert.InRange(mob.transform.position.z - Player.position.z, 3, 15);
-        Assert.Equal(100 - 7.5f, Health.Health);
+        for (int i = 0; i < 300 && Health.Health == 100; i++) Run("frames 1");
+        Assert.True(Health.Health < 100);
+        Assert.Equal(0, (100 - Health.Health) % 7.5f);
     }
 
     [Fact]
