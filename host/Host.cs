@@ -33,7 +33,7 @@ public static class Host
     {
         Engine.Reset();
         Application.persistentDataPath = dataFolder;
-        Engine.SceneBuilder = Scenes.Build;
+        Engine.SceneBuilder = name => { Console.WriteLine("Loading scene " + name); Scenes.Build(name); };
         Engine.LoadScene(scene);
         nextStep = clock.Elapsed.TotalMilliseconds;
     }
@@ -165,6 +165,8 @@ public static class Host
         if (value is string s) return "\"" + s + "\"";
         if (value is IDictionary d) return "{" + d.Count + " entries}";
         if (value is IEnumerable e) return "[" + string.Join(", ", e.Cast<object>().Take(16).Select(Format)) + "]";
+        if (value != null && value.GetType().GetMethod("ToString", Type.EmptyTypes).DeclaringType == typeof(ValueType))
+            return "(" + string.Join(" ", value.GetType().GetFields().Select(f => Format(f.GetValue(value)))) + ")";
         return value == null ? "null" : value.ToString();
     }
 
