@@ -60,7 +60,6 @@ namespace UnityEngine
             get { Directory.CreateDirectory(dataPath); return dataPath; }
             set { dataPath = Path.GetFullPath(value); }
         }
-        public static string loadedLevelName { get { return Engine.LoadedScene; } }
         // The scene is loaded at the end of the step.
         public static void LoadLevel(string name) { Engine.RequestScene(name); }
     }

@@ -45,9 +45,7 @@ namespace UnityEngine
         internal bool active = true, keep, prefab;
         public string tag = "Untagged";
         public Transform transform { get; private set; }
-        public GameObject gameObject { get { return this; } }
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;

@@ -67,7 +67,6 @@ namespace UnityEngine
             Vector3 d = worldPosition - position;
             if (d.sqrMagnitude > 0) rotation = Quaternion.LookRotation(d, Vector3.up);
         }
-        public void LookAt(Transform target) { LookAt(target.position); }
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
