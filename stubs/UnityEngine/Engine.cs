@@ -21,7 +21,6 @@ namespace UnityEngine
         // Builds the scene of that name; set by the host.
         public static Action<string> SceneBuilder;
         public static string LoadedScene;
-        public static int StepCount;
 
         class Invocation
         {
@@ -54,7 +53,6 @@ namespace UnityEngine
             PlayerPrefs.DeleteAll();
             Input.Clear();
             Time.time = 0;
-            StepCount = 0;
         }
 
         // Hides the object and its children from the scene, as a prefab asset is.
@@ -68,7 +66,6 @@ namespace UnityEngine
 
         public static void Step()
         {
-            StepCount++;
             // Objects made by a Start are started too before any FixedUpdate.
             for (bool any = true; any; )
             {
@@ -201,7 +198,7 @@ namespace UnityEngine
         {
             GameObject source = original as GameObject ?? ((Component)original).gameObject;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
-            GameObject root = CopyTree(source, source.name + "(Clone)", map);
+            GameObject root = CopyTree(source, source.name + "(Clone)", null, map);
             foreach (KeyValuePair<Object, Object> pair in map.ToArray())
                 if (pair.Key is Component c && !(c is Transform)) CopyFields(c, (Component)pair.Value, map);
             root.transform.localPosition = position ?? source.transform.position;
@@ -210,9 +207,10 @@ namespace UnityEngine
             return map[original];
         }
 
-        static GameObject CopyTree(GameObject source, string name, Dictionary<Object, Object> map)
+        static GameObject CopyTree(GameObject source, string name, Transform parent, Dictionary<Object, Object> map)
         {
             GameObject copy = new GameObject(name);
+            copy.transform.parent = parent;
             copy.tag = source.tag;
             copy.active = source.active;
             map[source] = copy;
@@ -227,13 +225,7 @@ namespace UnityEngine
                 copy.Attach(n);
                 map[c] = n;
             }
-            foreach (Transform t in source.transform.children)
-            {
-                GameObject child = CopyTree(t.gameObject, t.gameObject.name, map);
-                child.transform.parent = copy.transform;
-                child.transform.localPosition = t.localPosition;
-                child.transform.localRotation = t.localRotation;
-            }
+            foreach (Transform t in source.transform.children) CopyTree(t.gameObject, t.gameObject.name, copy.transform, map);
             return copy;
         }
 
