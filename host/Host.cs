@@ -82,10 +82,12 @@ public static class Host
                 Input.SetTouch(Math.Abs(w[1].GetHashCode()), new Vector2(r.x + r.width / 2, r.y + r.height / 2), down);
                 break;
             case "click":
+                Engine.StartDue();
                 UICamera.currentTouchID = w.Count > 2 && w[2] == "right" ? -2 : -1;
                 foreach (Component c in Find(w[1]).GetComponents()) Engine.Call(c, "OnClick");
                 break;
             case "send":
+                Engine.StartDue();
                 Find(w[1]).SendMessage(w[2], w.Count > 3 ? w[3] : null);
                 break;
             case "set":
@@ -95,7 +97,9 @@ public static class Host
                 PlayerPrefs.SetString(w[1], w[2]);
                 break;
             case "show":
-                Show(Find(w[1]));
+                List<GameObject> all = Engine.FindAll(w[1]);
+                if (all.Count == 0) Find(w[1]); // says that there is none
+                all.ForEach(Show);
                 break;
             default:
                 Console.WriteLine("Unknown command: " + w[0]);

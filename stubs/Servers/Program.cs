@@ -76,8 +76,12 @@ public static class Servers
         {
             byte[] buffer = new byte[1024];
             int received;
-            while ((received = client.Receive(buffer)) > 0)
-                Console.WriteLine((PacketID)buffer[0] + " " + Encoding.ASCII.GetString(buffer, 1, received - 1));
+            try
+            {
+                while ((received = client.Receive(buffer)) > 0)
+                    Console.WriteLine((PacketID)buffer[0] + " " + Encoding.ASCII.GetString(buffer, 1, received - 1));
+            }
+            catch (Exception) { }
         }) { IsBackground = true }.Start();
 
         foreach (string line in File.ReadAllLines(file))

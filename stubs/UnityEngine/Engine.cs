@@ -66,17 +66,7 @@ namespace UnityEngine
 
         public static void Step()
         {
-            // Objects made by a Start are started too before any FixedUpdate.
-            for (bool any = true; any; )
-            {
-                any = false;
-                foreach (Component c in Live())
-                {
-                    if (c.started || (c is Behaviour b && !b.enabled)) continue;
-                    c.started = any = true;
-                    Call(c, "Start");
-                }
-            }
+            StartDue();
             foreach (Component c in Live()) if (Enabled(c)) Call(c, "FixedUpdate");
             foreach (GameObject go in objects.ToArray())
             {
@@ -105,6 +95,33 @@ namespace UnityEngine
                 pendingScene = null;
                 LoadScene(scene);
             }
+        }
+
+        // Start for each active, enabled component that has not started; objects made by a Start are
+        // started too. A step begins with it, and the host calls it before it delivers an event.
+        public static void StartDue()
+        {
+            for (bool any = true; any; )
+            {
+                any = false;
+                foreach (Component c in Live())
+                {
+                    if (c.started || (c is Behaviour b && !b.enabled)) continue;
+                    c.started = any = true;
+                    Call(c, "Start");
+                }
+            }
+        }
+
+        // Every active object that a name, or a path of names from an object, matches: the host's
+        // show, where GameObject.Find gives the first one only.
+        public static List<GameObject> FindAll(string name)
+        {
+            string[] path = name.Split('/');
+            IEnumerable<Transform> found = objects.Where(o => o.name == path[0]).Select(o => o.transform);
+            foreach (string part in path.Skip(1))
+                found = found.SelectMany(t => t.children).Where(t => t.gameObject.name == part);
+            return found.Select(t => t.gameObject).Where(o => o.activeInHierarchy).ToList();
         }
 
         // Sends the message to every component of every object, active or not.
