@@ -75,17 +75,17 @@ public class Inventory : MonoBehaviour
 
 	public void AddBlock( BlockType blockType )
 	{
-		// Only types with Amount > 0 take a slot, so emptied stacks don't fill the inventory.
-		if( GetInventoryCount() >= INVENTORY_SIZE )
-		{
-			GameObject.Find( "HUD Message" ).GetComponent<HUDMessage>().ShowMessage( "Inventory Full" );
-			return;
-		}
-
 		// These surface blocks are stored as Dirt.
 		if( blockType == BlockType.Grass || blockType == BlockType.JungleGrass || blockType == BlockType.Snow )
 		{
 			blockType = BlockType.Dirt;
+		}
+
+		// Only types with Amount > 0 take a slot, so emptied stacks don't fill the inventory.
+		if( GetInventoryCount() >= INVENTORY_SIZE && GetNumBlocksOfType( blockType ) == 0 )
+		{
+			GameObject.Find( "HUD Message" ).GetComponent<HUDMessage>().ShowMessage( "Inventory Full" );
+			return;
 		}
 
 		// Leaves and vines should not count to build list
@@ -117,7 +117,7 @@ public class Inventory : MonoBehaviour
 
 	public void AddBlocks( BlockType type, int amount )
 	{
-		if( GetInventoryCount() >= INVENTORY_SIZE )
+		if( GetInventoryCount() >= INVENTORY_SIZE && GetNumBlocksOfType( type ) == 0 )
 		{
 			GameObject.Find( "HUD Message" ).GetComponent<HUDMessage>().ShowMessage( "Inventory Full" );
 			return;

@@ -123,9 +123,9 @@ public class Mob : MonoBehaviour
 	
 	void Update()
 	{
-		// With no target the mob wanders, taking a new random waypoint every 1.5 s and walking
-		// until within 5 units of it. This branch returns before the death check.
-		if (Target == null)
+		// With no target the living mob wanders, taking a new random waypoint every 1.5 s and
+		// walking until within 5 units of it.
+		if (Target == null && !Dead)
 		{
 			TimeSpan wayPointSpan = DateTime.Now - lastWaypoint;
 			
@@ -214,7 +214,7 @@ public class Mob : MonoBehaviour
 							float damage = WeaponsManager.GetWeaponDamageAgainstMob(SelectedWeapon);
 
 						
-							if (Target.gameObject != null)
+							if (Target != null)
 							{
 								// Players take half damage from mobs; for example a weapon damage
 								// of 20 becomes 10.
@@ -226,7 +226,7 @@ public class Mob : MonoBehaviour
 						}
 						catch (Exception exc)
 						{
-							
+							Debug.Log(exc);
 						}
 					}
 					else

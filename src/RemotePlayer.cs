@@ -99,7 +99,7 @@ public class RemotePlayer : MonoBehaviour
 		GameObject weaponModel = (GameObject)Resources.Load( "Gun Models/" + weapon.ToString() );
 		GameObject newWeaponModel = (GameObject)Instantiate( weaponModel, WeaponsObject.transform.position, Quaternion.identity );
 		newWeaponModel.transform.parent = WeaponsObject.transform;
-		newWeaponModel.transform.rotation = new Quaternion( 0, 0, 0, 0 );
+		newWeaponModel.transform.rotation = Quaternion.identity;
 	}
 
 	public void TakeDamage( float amount )

@@ -173,7 +173,7 @@ public class World : MonoBehaviour
         }
 
         // On a chunk boundary crossing, only the face of the ring on the side moved towards is
-        // queued, at the old centre plus the load distance. A jump of more than one chunk still
+        // queued, at the new centre plus the load distance. A jump of more than one chunk still
         // queues just one face.
         if (currentPos != lastPos)
         {
@@ -184,7 +184,7 @@ public class World : MonoBehaviour
             if (x != 0) {
                 for (int i = Mathf.RoundToInt(lastPos.y) + chunkLoadDistanceY; i >= lastPos.y - chunkLoadDistanceY; i--) {
                     for (int j = Mathf.RoundToInt(lastPos.z) - chunkLoadDistance; j <= lastPos.z + chunkLoadDistance; j++) {
-                        terrainToCreateList.Add(new Vector3(lastPos.x + chunkLoadDistance * x, i, j));
+                        terrainToCreateList.Add(new Vector3(currentPos.x + chunkLoadDistance * x, i, j));
                     }
                 }
             }
@@ -192,7 +192,7 @@ public class World : MonoBehaviour
             if (y != 0) {
                 for (int j = Mathf.RoundToInt(lastPos.z) - chunkLoadDistance; j <= lastPos.z + chunkLoadDistance; j++) {
                     for (int k = Mathf.RoundToInt(lastPos.x) - chunkLoadDistance; k <= lastPos.x + chunkLoadDistance; k++) {
-                        terrainToCreateList.Add(new Vector3(k, lastPos.y + chunkLoadDistanceY * y, j));
+                        terrainToCreateList.Add(new Vector3(k, currentPos.y + chunkLoadDistanceY * y, j));
                     }
                 }
             }
@@ -200,7 +200,7 @@ public class World : MonoBehaviour
             if (z != 0) {
                 for (int i = Mathf.RoundToInt(lastPos.y) + chunkLoadDistanceY; i >= lastPos.y - chunkLoadDistanceY; i--) {
                     for (int j = Mathf.RoundToInt(lastPos.x) - chunkLoadDistance; j <= lastPos.x + chunkLoadDistance; j++) {
-                        terrainToCreateList.Add(new Vector3(j, i, lastPos.z + chunkLoadDistance * z));
+                        terrainToCreateList.Add(new Vector3(j, i, currentPos.z + chunkLoadDistance * z));
                     }
                 }
             }
@@ -227,9 +227,9 @@ public class World : MonoBehaviour
     }
 
     public void DrawChunk(Vector3 loc) {
-        // Takes world block coordinates and divides by Chunk.Size, unlike the other lookups, which
-        // take chunk coordinates.
-        byte[] pos = GetCachedChunkPos(Mathf.RoundToInt(loc.x) / Chunk.Size, Mathf.RoundToInt(loc.y) / Chunk.Size, Mathf.RoundToInt(loc.z) / Chunk.Size);
+        // Takes world block coordinates and shifts by Chunk.LogSize, rounding down as SetBlock
+        // does, unlike the other lookups, which take chunk coordinates.
+        byte[] pos = GetCachedChunkPos(Mathf.RoundToInt(loc.x) >> Chunk.LogSize, Mathf.RoundToInt(loc.y) >> Chunk.LogSize, Mathf.RoundToInt(loc.z) >> Chunk.LogSize);
         GameObject chunk = chunks[pos[0], pos[1], pos[2]].gameObject;
         chunk.GetComponent<Chunk>().Draw(true);
     }
@@ -300,12 +300,8 @@ public class World : MonoBehaviour
         int y = (int)loc.y;
         int z = (int)loc.z;
 
-        int absX = Math.Abs(x);
-        int absY = Math.Abs(y);
-        int absZ = Math.Abs(z);
-
-        return new BoundingBox(new Vector3(absX - 0.5f, absY - 0.5f, absZ - 0.5f),
-                               new Vector3(absX + 0.5f, absY + 0.5f, absZ + 0.5f));
+        return new BoundingBox(new Vector3(x - 0.5f, y - 0.5f, z - 0.5f),
+                               new Vector3(x + 0.5f, y + 0.5f, z + 0.5f));
     }
 
     public void SetBlock(Vector3 loc, byte blockType) {

@@ -64,11 +64,14 @@ public class ServerList : MonoBehaviour
 
 	void Update()
 	{
-		if( actionQueue.Count > 0 )
+		lock( actionQueue )
 		{
-			// Socket threads only queue work; Unity objects are touched here on the main thread,
-			// at most one queued action per frame.
-			actionQueue.Dequeue()();
+			if( actionQueue.Count > 0 )
+			{
+				// Socket threads only queue work; Unity objects are touched here on the main thread,
+				// at most one queued action per frame.
+				actionQueue.Dequeue()();
+			}
 		}
 	}
 
@@ -208,9 +211,9 @@ public class ServerList : MonoBehaviour
 
 					break;
 			}
-		}
 
-		BeginReceive();
+			BeginReceive();
+		}
 	}
 
 	private bool IsMapLegit( string map )
@@ -239,7 +242,10 @@ public class ServerList : MonoBehaviour
 
 	public void QueueOnMainThread( Action a )
 	{
-		actionQueue.Enqueue( a );
+		lock( actionQueue )
+		{
+			actionQueue.Enqueue( a );
+		}
 	}
 
 	public void SendResponse( MasterPacketID packetId, string response )
@@ -301,6 +307,7 @@ public class ServerList : MonoBehaviour
 		catch( Exception e )
 		{
 			Debug.Log( e.Message );
+			_masterServerSocket.Close();
 		}
 
 		Debug.Log( "Disconnected" );

@@ -33,6 +33,10 @@ public class InventoryTests : SceneTest
         Assert.Equal(0, Inventory.GetNumBlocksOfType(BlockType.Glass));
         Assert.Equal("Inventory Full", Get<UILabel>("HUD Message").text);
         Assert.True(Get<UILabel>("HUD Message").enabled);
+        Inventory.AddBlock(BlockType.Stone);
+        Inventory.AddBlock(BlockType.Grass);
+        Assert.Equal(2, Inventory.GetNumBlocksOfType(BlockType.Stone));
+        Assert.Equal(3, Inventory.GetNumBlocksOfType(BlockType.Dirt));
     }
 
     [Fact]

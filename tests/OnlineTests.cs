@@ -63,6 +63,22 @@ public class OnlineTests : SceneTest
     }
 
     [Fact]
+    public void ServerListOutlivesTheMasterServer()
+    {
+        StartServers("127.0.0.1;Open;1;8;City;1", "");
+        Process host = Launch(typeof(Host).Assembly.Location, "ServerList .");
+        host.StandardInput.WriteLine("pref MasterServerIP 127.0.0.1\nframes 100\nshow Grid");
+        string line;
+        while (!(line = host.StandardOutput.ReadLine()).Contains("childCount=")) { }
+        Assert.Contains("childCount=1", line);
+        servers.Kill();
+        host.StandardInput.WriteLine("frames 150\nshow Grid");
+        host.StandardInput.Close();
+        Assert.Contains("childCount=1", host.StandardOutput.ReadToEnd());
+        host.WaitForExit(10000);
+    }
+
+    [Fact]
     public void ConnectButtonJoinsTheServer()
     {
         StartServers("127.0.0.1;Open;1;8;City;1", "");

@@ -39,6 +39,8 @@ public class WorldTests : SceneTest
         }
         Assert.True(Player.position.z > 8);
         Assert.Equal(25, queued);
+        Run("frames 20");
+        Assert.Equal(48, World.GetChunkObject(new Vector3(0, 0, 3)).Position.z);
     }
 
     [Fact]
@@ -68,6 +70,7 @@ public class WorldTests : SceneTest
         Assert.Equal(new Vector3(-16, 0, 16), cache.GetChunkByLoc(new Vector3(-1, 15.5f, 16)));
         Assert.Equal(new Vector3(15, 15, 0), cache.GetBlockLocInChunk(new Vector3(-1, 15.5f, 16)));
         Assert.Equal(new Vector3(-32, 0, 0), cache.GetChunkByLoc(new Vector3(-17, 0, 0)));
+        Assert.Equal(new Vector3(-3.5f, 1.5f, -5.5f), new World().GetBlockBoundingBox(new Vector3(-3, 2, -5)).Min);
     }
 
     [Fact]
@@ -81,6 +84,9 @@ public class WorldTests : SceneTest
         World.SetBlock(cell + Vector3.right, (byte)BlockType.Stone);
         Assert.Equal(10 * 4, mesh.vertices.Length);
         Assert.Equal(10 * 2, mesh.triangles.Length / 3);
+        World.Cache.SetBlock(new Vector3(-4, 60, 4), (byte)BlockType.Stone, false);
+        World.DrawChunk(new Vector3(-4, 60, 4));
+        Assert.Equal(6 * 4, World.GetChunkObject(new Vector3(-1, 3, 0)).GetComponent<MeshFilter>().mesh.vertices.Length);
     }
 
     [Fact]
